@@ -31,10 +31,10 @@ public class PlayerHealth : MonoBehaviour
         overlayAnim.SetTrigger("Ouch");
         healthCounter.value = healthCounter.value - healthLost;
         Debug.Log(healthCounter.value);
-        // At zero or below, health resets to 1 and the player is moved to the world origin, which
-        // serves as the respawn.
+        // At zero or below, health resets to maxHealth and the player is moved to the world
+        // origin, which serves as the respawn.
         if(healthCounter.value <= 0){
-            healthCounter.value = 1;
+            healthCounter.value = maxHealth;
             transform.position = Vector3.zero;
         }
     }

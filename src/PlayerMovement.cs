@@ -59,6 +59,13 @@ public class PlayerMovement : MonoBehaviour
     {
         playerInput.x = Input.GetAxisRaw("Horizontal") * playerMoveSpeed;
 
+        // Coyote time refills every grounded frame and is counted down below, so it only drains
+        // after leaving the ground.
+        if (IsGrounded())
+        {
+            coyoteLeft = coyoteSeconds;
+        }
+
         if (Input.GetButtonDown("Jump"))
         {
             // A jump is allowed while grounded or while coyote time remains. Clearing coyoteLeft
@@ -88,13 +95,6 @@ public class PlayerMovement : MonoBehaviour
           
             Debug.Log("HYAH");
             StartCoroutine(Attack());
-        }
-
-        // Coyote time refills every grounded frame and is counted down below, so it only drains
-        // after leaving the ground.
-        if (IsGrounded())
-        {
-            coyoteLeft = coyoteSeconds;
         }
 
         if (Input.GetKeyDown(KeyCode.Q))
@@ -173,11 +173,10 @@ public class PlayerMovement : MonoBehaviour
             {
                 playerRB.linearVelocity = new Vector2(GetComponent<Rigidbody2D>().linearVelocity.x, 10f);
             }
-            // Horizontal knockback is raised to at least 10, so the player is always thrown toward
-            // +x, whichever side the enemy is on.
-            if(playerRB.linearVelocity.x < 10)
+            // Horizontal knockback is raised to at least 10, on the side away from the enemy.
+            if(Mathf.Abs(playerRB.linearVelocity.x) < 10)
             {
-                playerRB.linearVelocity = new Vector2(10f, GetComponent<Rigidbody2D>().linearVelocity.y);
+                playerRB.linearVelocity = new Vector2(Mathf.Sign(playerRB.linearVelocity.x) * 10f, GetComponent<Rigidbody2D>().linearVelocity.y);
             }
             Debug.Log("PLV:" + playerRB.linearVelocity);
             transform.parent = null;
