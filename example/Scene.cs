@@ -52,8 +52,9 @@ public static class Scene
 
         GameObject enemy = Box(new GameObject("Enemy") { tag = "Enemy" }, new Vector3(6, 0, 0), new Vector2(1, 1), false);
         enemy.AddComponent<Rigidbody2D>();
-        new GameObject("Enemy Sprite").transform.parent = enemy.transform;
-        GameObject.Find("Enemy Sprite").AddComponent<Animator>();
+        GameObject sprite = new GameObject("Enemy Sprite");
+        sprite.transform.parent = enemy.transform;
+        sprite.AddComponent<Animator>();
         EnemyScript enemyScript = enemy.AddComponent<EnemyScript>();
         enemyScript.Damage = 1;
         Set(enemyScript, "Type", 1);

@@ -14,18 +14,21 @@ using static PlayerMovement.state;
 public class JobTests
 {
     readonly StringWriter log = new StringWriter();
-    readonly GameObject player = Load(), enemy = GameObject.Find("Enemy");
-    readonly Rigidbody2D playerRB = GameObject.Find("Player").GetComponent<Rigidbody2D>();
-    readonly PlayerMovement movement = GameObject.Find("Player").GetComponent<PlayerMovement>();
-    readonly Slider health = GameObject.Find("Health Bar").GetComponent<Slider>();
+    readonly GameObject player, enemy;
+    readonly Rigidbody2D playerRB;
+    readonly PlayerMovement movement;
+    readonly Slider health;
 
-    public JobTests() { Console.SetError(log); }
-
-    static GameObject Load()
+    public JobTests()
     {
         Engine.Reset();
+        Console.SetError(log);
         Scene.Build();
-        return GameObject.Find("Player");
+        player = GameObject.Find("Player");
+        enemy = GameObject.Find("Enemy");
+        playerRB = player.GetComponent<Rigidbody2D>();
+        movement = player.GetComponent<PlayerMovement>();
+        health = GameObject.Find("Health Bar").GetComponent<Slider>();
     }
 
     static void Play(string line) { Assert.Null(Program.Play(line)); }
