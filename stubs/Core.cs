@@ -52,7 +52,7 @@ namespace UnityEngine
 
         public static T FindAnyObjectByType<T>() where T : Object
         {
-            return GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+            return GameObject.Active<T>().FirstOrDefault();
         }
     }
 
@@ -98,6 +98,9 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) => all.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+
+        // The components of every active object, which alone take part in a frame.
+        internal static IEnumerable<T> Active<T>() => all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>();
 
         public static GameObject[] FindGameObjectsWithTag(string tag) => all.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
@@ -304,8 +307,7 @@ namespace UnityEngine
 
         static List<MonoBehaviour> Scripts(bool started)
         {
-            return GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-                .OfType<MonoBehaviour>().Where(s => s.started == started).ToList();
+            return GameObject.Active<MonoBehaviour>().Where(s => s.started == started).ToList();
         }
 
         // Scripts' messages are private methods found by name, as Unity finds them.

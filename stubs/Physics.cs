@@ -69,7 +69,7 @@ namespace UnityEngine
     {
         internal static HashSet<(BoxCollider2D, BoxCollider2D)> contacts = new HashSet<(BoxCollider2D, BoxCollider2D)>();
 
-        static List<BoxCollider2D> Boxes() => GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<BoxCollider2D>().ToList();
+        static List<BoxCollider2D> Boxes() => GameObject.Active<BoxCollider2D>().ToList();
 
         /// <summary>
         /// The nearest box on a layer in the mask that the ray meets within distance; a ray that
@@ -112,7 +112,7 @@ namespace UnityEngine
         {
             List<BoxCollider2D> boxes = Boxes();
             List<BoxCollider2D> walls = boxes.Where(b => !b.isTrigger && b.body == null).ToList();
-            foreach (Rigidbody2D body in GameObject.all.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Rigidbody2D>()).Where(b => b != null).ToList())
+            foreach (Rigidbody2D body in GameObject.Active<Rigidbody2D>().ToList())
             {
                 body.linearVelocityY -= 9.81f * body.gravityScale * Time.deltaTime;
                 body.transform.position += new Vector3(body.linearVelocityX, body.linearVelocityY, 0) * Time.deltaTime;
