@@ -26,6 +26,7 @@ public class EnemyScript : MonoBehaviour
     [SerializeField] private float stunMS;
     public bool isBeingKnockedBack;
     [SerializeField] private int EnemyHealth;
+    int startHealth;
     public int Damage;
 
    Animator enemyAnim;
@@ -34,6 +35,7 @@ public class EnemyScript : MonoBehaviour
     void Start()
     {
         startPosition = transform.position;
+        startHealth = EnemyHealth;
         enemyRB = GetComponent<Rigidbody2D>();
         enemyAnim = GetComponentInChildren<Animator>();
 
@@ -159,8 +161,11 @@ public class EnemyScript : MonoBehaviour
 
     private void enemyDeath()
     {
-        // Death respawns a copy at the position recorded in Start. The copy records its own start
-        // when it starts, so later respawns use the same spot.
+        // Death respawns a copy at the position recorded in Start, with the health recorded there
+        // and no knockback. The copy records its own start when it starts, so later respawns use
+        // the same spot.
+        EnemyHealth = startHealth;
+        isBeingKnockedBack = false;
         Instantiate(gameObject, startPosition, Quaternion.identity);
         Destroy(gameObject);
     }

@@ -185,7 +185,7 @@ public class PlayerMovement : MonoBehaviour
             Destroy(GameObject.Find("Guy"));
             Destroy(hand);
         }
-        else canMove = true;
+        else if (IsGrounded()) canMove = true;
     }
 
 

@@ -14,7 +14,8 @@ using static PlayerMovement.state;
 public class JobTests
 {
     readonly StringWriter log = new StringWriter();
-    readonly GameObject player, enemy;
+    readonly GameObject player;
+    GameObject enemy;
     readonly Rigidbody2D playerRB;
     readonly PlayerMovement movement;
     readonly Slider health;
@@ -171,10 +172,15 @@ public class JobTests
         Assert.True(enemyRB.linearVelocity.x > 0 && enemy.transform.position.x > 1.7f);
         Play(" 60");
         Assert.Equal(2f, Scene.Get(enemy.GetComponent<EnemyScript>(), "EnemySpeed"));
-        Scene.Set(enemy.GetComponent<EnemyScript>(), "EnemyHealth", 1);
+        HitEnemyAt(1.6f);
+        Play(" 20");
         HitEnemyAt(1.6f);
         Assert.Null(GameObject.Find("Enemy"));
-        Assert.Equal(new Vector3(6, 0, 0), GameObject.Find("Enemy(Clone)").transform.position);
+        enemy = GameObject.Find("Enemy(Clone)");
+        Assert.Equal(new Vector3(6, 0, 0), enemy.transform.position);
+        Assert.Equal(3, EnemyHealth);
+        Play(" 1");
+        Assert.Equal(2, Mathf.Abs(enemy.GetComponent<Rigidbody2D>().linearVelocity.x));
     }
 
     [Fact]
